@@ -12,7 +12,7 @@ namespace CloudCanvas
     /// Facade over mappings, credentials, signing and events; each construction kicks off
     /// background initialization and becomes the static DirectInstance.
     /// </summary>
-    public class CloudCanvas : ICloudCanvas
+    public class CloudCanvas : ICloudCanvas, Plugin.CloudCanvas.ICloudCanvas
     {
         public string DataPath { get; private set; }
         public bool _initialized { get; private set; }
@@ -103,11 +103,17 @@ namespace CloudCanvas
 
         public async Task<bool> ResetIdentity()
         {
-            // Cleared here and set back only by DoInitialization, so a direct call leaves
-            // GetIdentityId returning null afterwards.
+            // Cleared while the identity is replaced and set back once the reset has finished,
+            // whatever its result, as DoInitialization does.
             _initialized = false;
             bool result = await _credentials.ResetIdentity();
+            _initialized = true;
             return result;
+        }
+
+        bool Plugin.CloudCanvas.ICloudCanvas.ResetIdentity()
+        {
+            return ResetIdentity().Result;
         }
         
         public Credentials GetCredentials()

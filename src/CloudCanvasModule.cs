@@ -11,6 +11,7 @@ namespace CloudCanvas
         {
             builder.RegisterType<CloudCanvas>()
                 .As<ICloudCanvas>()
+                .As<Plugin.CloudCanvas.ICloudCanvas>()
                 .SingleInstance();
         }
     }

@@ -124,8 +124,9 @@ namespace CloudCanvas
             if (data == null)
                 return data;
 
-            // Removes every space, including inner ones, rather than trimming or collapsing them.
-            return data.Replace(" ", String.Empty);
+            // Trims the value and folds each run of inner spaces into one, as the canonical
+            // headers require.
+            return String.Join(" ", data.Split(' ', StringSplitOptions.RemoveEmptyEntries));
         }
 
         public String GetSignedHeaders(HttpRequestMessage httpRequest)

@@ -1,6 +1,45 @@
 namespace CloudCanvas.Metric
 {
     using Newtonsoft.Json;
+    using Newtonsoft.Json.Linq;
+    // The same model as the defect reporter's; only the service name of the request differs.
+    using ServiceStatus = global::CloudCanvas.DefectReporter.ServiceStatus;
+    /// <summary>
+    /// Client context of the metric service. Its properties are not named here, so every property
+    /// of the reply is kept by name, nested arrays and objects included.
+    /// </summary>
+    public class ClientContext : System.Collections.Generic.Dictionary<string, JToken>
+    {
+        public ClientContext()
+        {
+        }
+        public bool ParseResponse(JsonReader jsonReader)
+        {
+            foreach (JProperty property in JObject.Load(jsonReader).Properties())
+            {
+                this[property.Name] = property.Value;
+            }
+            return true;
+        }
+    }
+    /// <summary>
+    /// Metric data sent as the body of SendMetricToSQSRequest.
+    /// </summary>
+    public class Payload
+    {
+        public string _data;
+        
+        public Payload()
+        {
+        }
+        public void AddRequestBody(JsonWriter jsonWriter)
+        {
+            jsonWriter.WriteStartObject();
+            jsonWriter.WritePropertyName("data");
+            jsonWriter.WriteValue(_data);
+            jsonWriter.WriteEndObject();
+        }
+    }
     /// <summary>
     /// Reply to a produce call. Parsing sets only the fields whose names appear. Absent names keep
     /// their earlier values, so a reused instance can carry stale data.
