@@ -69,7 +69,7 @@ namespace CloudCanvas
             try
             {
                 var cognitoCreds = (CognitoAWSCredentials)_credentials.GetCredentials();
-                return cognitoCreds.GetIdentityId();
+                return cognitoCreds?.GetIdentityId();
             }
             catch (AmazonServiceException ase)
             {

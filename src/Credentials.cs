@@ -38,9 +38,8 @@ namespace CloudCanvas
             try
             {
                 var cognitoCreds = GetCredentials();
-                // Can throw a null reference if no credentials exist yet; only
-                // AmazonServiceException is caught below.
-                var accessKey = cognitoCreds.GetCredentials().AccessKey;
+                // Null while no credentials exist yet.
+                var accessKey = cognitoCreds?.GetCredentials().AccessKey;
                 return accessKey;
             }
             catch (AmazonServiceException amazonException)
@@ -57,7 +56,7 @@ namespace CloudCanvas
             try
             {
                 var cognitoCreds = GetCredentials();
-                var secretKey = cognitoCreds.GetCredentials().SecretKey;
+                var secretKey = cognitoCreds?.GetCredentials().SecretKey;
                 return secretKey;
             }
             catch (AmazonServiceException amazonException)
@@ -73,7 +72,7 @@ namespace CloudCanvas
             try
             {
                 var cognitoCreds = GetCredentials();
-                var token = cognitoCreds.GetCredentials().Token;
+                var token = cognitoCreds?.GetCredentials().Token;
                 return token;
             }
             catch (AmazonServiceException amazonException)

@@ -26,10 +26,9 @@ namespace CloudCanvas
 
         public static void Error(string outputStr, Exception e)
         {
-            // Console.WriteLine treats outputStr as a format string with e as its argument, so
-            // braces in the message are interpreted.
-            Console.WriteLine(outputStr, e);
-            Log.Error(outputStr, e);
+            // The message is written as it is, followed by the exception.
+            Console.WriteLine("{0} {1}", outputStr, e);
+            Log.Error(e, outputStr);
         }
     }
 }

@@ -149,9 +149,7 @@ namespace CloudCanvas
 
             try
             {
-                // The reader is not disposed if reading throws, leaving the file handle to
-                // finalization.
-                var reader = new StreamReader(filePath);
+                using var reader = new StreamReader(filePath);
                 contents = await reader.ReadToEndAsync();
 
                 reader.Close();

@@ -83,7 +83,7 @@ namespace CloudCanvas
         static byte[] HmacSHA256(String data, byte[] key)
         {
             String algorithm = ("HmacSHA256");
-            var hashAlgorithm = KeyedHashAlgorithm.Create(algorithm);
+            using var hashAlgorithm = KeyedHashAlgorithm.Create(algorithm);
             hashAlgorithm.Key = key;
             return hashAlgorithm.ComputeHash(Encoding.UTF8.GetBytes(data));
         }
@@ -104,17 +104,20 @@ namespace CloudCanvas
 
         public static String GetParametersToCanonicalize(HttpRequestMessage request)
         {
-            // Query keys are sorted ordinally and both keys and values are URL-encoded, as the
-            // canonical query requires.
+            // Query keys, then the values of a repeated key, are sorted ordinally, one pair each,
+            // and both keys and values are URL-encoded, as the canonical query requires.
             NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(request.RequestUri.Query);
 
             StringBuilder sb = new StringBuilder();
             foreach (string key in nameValueCollection.AllKeys.OrderBy(k => k, StringComparer.Ordinal))
             {
-                if (sb.Length > 0)
-                    sb.Append("&");
+                foreach (string value in nameValueCollection.GetValues(key).OrderBy(v => v, StringComparer.Ordinal))
+                {
+                    if (sb.Length > 0)
+                        sb.Append("&");
 
-                sb.AppendFormat("{0}={1}", AWSSDKUtils.UrlEncode(key, false), AWSSDKUtils.UrlEncode(nameValueCollection[key], false));
+                    sb.AppendFormat("{0}={1}", AWSSDKUtils.UrlEncode(key, false), AWSSDKUtils.UrlEncode(value, false));
+                }
             }
             return sb.ToString();
         }
@@ -149,8 +152,9 @@ namespace CloudCanvas
                 if (entry.Key == "x-amzn-trace-id")
                     continue;
 
-                // Only the first value of a multi-valued header is signed.
-                headers.Add(entry.Key, entry.Value.First());
+                // A multi-valued header is signed as it is sent: its values joined by the header's
+                // separator.
+                headers.Add(entry.Key, httpRequest.Headers.NonValidated[entry.Key].ToString());
             }
 
             // With no headers _signedHeaders keeps its previous value and the canonical request

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -84,6 +85,30 @@ namespace CloudCanvas.Test
         }
 
         [Fact]
+        public void WithoutAMappedPoolThereIsNoIdentityAndNoKeys()
+        {
+            string path = _cloudCanvas.GetMappings().GetMappingsFilePath();
+            string mappings = File.ReadAllText(path);
+            var withoutPool = JObject.Parse(mappings);
+            ((JObject)withoutPool["LogicalMappings"]).Remove("PlayerAccessIdentityPool");
+            File.WriteAllText(path, withoutPool.ToString());
+            try
+            {
+                var unmapped = new CloudCanvas();
+                WaitFor(unmapped.Initialized);
+                Assert.True(unmapped.Initialized());
+                Assert.Null(unmapped.GetIdentityId());
+                Assert.Null(unmapped.GetCredentials().GetAccessKey());
+            }
+            finally
+            {
+                File.WriteAllText(path, mappings);
+                // The newest instance becomes DirectInstance; hand it back to the container's.
+                typeof(CloudCanvas).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, _cloudCanvas);
+            }
+        }
+
+        [Fact]
         public void NarrowInterfaceResetsAndMaps()
         {
             var plugin = CloudCanvasContainer.Instance.Resolve<Plugin.CloudCanvas.ICloudCanvas>();
@@ -105,7 +130,8 @@ namespace CloudCanvas.Test
             {
                 Logging.Debug("debug line");
                 Logging.Warning("warning line");
-                Logging.Error("error line", new InvalidOperationException());
+                Logging.Error("error line", new InvalidOperationException("first cause"));
+                Logging.Error("error {braced} line", new InvalidOperationException("second cause"));
             }
             finally
             {
@@ -119,6 +145,8 @@ namespace CloudCanvas.Test
             Assert.Contains("debug line", console.ToString());
             Assert.Contains("warning line", console.ToString());
             Assert.Contains("error line", console.ToString());
+            Assert.Contains("first cause", console.ToString());
+            Assert.Contains("error {braced} line", console.ToString());
         }
 
         private class CollectingSink : ILogEventSink

@@ -47,6 +47,24 @@ namespace CloudCanvas.Test
         }
 
         [Fact]
+        public void RepeatedQueryParameterIsSignedAsSortedPairs()
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, "https://example.amazonaws.com/?b=2&a=1&a=0");
+            Assert.Equal("a=0&a=1&b=2", Signing.GetParametersToCanonicalize(request));
+        }
+
+        [Fact]
+        public void MultiValuedHeaderIsSignedAsItIsSent()
+        {
+            var multiValued = ExampleRequest();
+            multiValued.Headers.Add("My-Header1", new[] { "a", "b" });
+            var singleValued = ExampleRequest();
+            singleValued.Headers.TryAddWithoutValidation("My-Header1", "a, b");
+            Assert.Equal(Authorization(ExampleSigning().Sign(singleValued, "service", "us-east-1")),
+                Authorization(ExampleSigning().Sign(multiValued, "service", "us-east-1")));
+        }
+
+        [Fact]
         public void MissingServiceRegionOrRequestGivesNull()
         {
             Assert.Null(ExampleSigning().Sign(ExampleRequest(), "", "us-east-1"));
