@@ -1,5 +1,4 @@
 using Autofac;
-using Amazon.CognitoIdentity;
 using Amazon.Runtime;
 using Amazon.Util;
 using System;
@@ -68,7 +67,7 @@ namespace CloudCanvas
             }
             try
             {
-                var cognitoCreds = (CognitoAWSCredentials)_credentials.GetCredentials();
+                var cognitoCreds = _credentials.GetCredentials();
                 return cognitoCreds?.GetIdentityId();
             }
             catch (AmazonServiceException ase)
@@ -87,8 +86,7 @@ namespace CloudCanvas
         
         async Task<bool> LoadMappings()
         {
-            bool result = await _mappings.Load();
-            return result;
+            return await _mappings.Load();
         }
 
         public string GetMapping(string logicalResourceName)

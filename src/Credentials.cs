@@ -44,7 +44,7 @@ namespace CloudCanvas
             }
             catch (AmazonServiceException amazonException)
             {
-                Logging.Debug(System.String.Format("Failed to reset the Cognito Access Key due to a AmazonServiceException. Error:{0}\nStack:{1}", amazonException.Message, amazonException.StackTrace));
+                Logging.Debug(String.Format("Failed to reset the Cognito Access Key due to a AmazonServiceException. Error:{0}\nStack:{1}", amazonException.Message, amazonException.StackTrace));
             }
 
             return null;

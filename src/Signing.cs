@@ -82,8 +82,7 @@ namespace CloudCanvas
 
         static byte[] HmacSHA256(String data, byte[] key)
         {
-            String algorithm = ("HmacSHA256");
-            using var hashAlgorithm = KeyedHashAlgorithm.Create(algorithm);
+            using var hashAlgorithm = KeyedHashAlgorithm.Create("HmacSHA256");
             hashAlgorithm.Key = key;
             return hashAlgorithm.ComputeHash(Encoding.UTF8.GetBytes(data));
         }
@@ -94,7 +93,7 @@ namespace CloudCanvas
         /// </summary>
         static byte[] getSignatureKey(String key, String dateStamp, String regionName, String serviceName)
         {
-            var kSecret = Encoding.UTF8.GetBytes(("AWS4" + key).ToCharArray());
+            var kSecret = Encoding.UTF8.GetBytes("AWS4" + key);
             var kDate = HmacSHA256(dateStamp, kSecret);
             var kRegion = HmacSHA256(regionName, kDate);
             var kService = HmacSHA256(serviceName, kRegion);

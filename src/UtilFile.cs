@@ -46,7 +46,7 @@ namespace CloudCanvas
         {
             // Returning null ends the retry immediately for a missing file; only exceptions such
             // as sharing violations are retried.
-            byte[] result = await Retry.RunAsync(() =>
+            return await Retry.RunAsync(() =>
             {
                 if (!File.Exists(filePath))
                 {
@@ -60,8 +60,6 @@ namespace CloudCanvas
 
                 return File.ReadAllBytes(filePath);
             }, 10);
-
-            return result;
         }
 
         public static async Task SaveToFile(string filePath, string content)
@@ -80,7 +78,7 @@ namespace CloudCanvas
         {
             // Creates the folder first so a first write into a fresh data directory succeeds; the
             // bytes are encrypted before writing.
-            await Retry.RunAsync(() => { Directory.CreateDirectory(Path.GetDirectoryName(filePath)); { File.WriteAllBytes(filePath, Encryption.Encrypt(content)); } }, 10);
+            await Retry.RunAsync(() => { Directory.CreateDirectory(Path.GetDirectoryName(filePath)); File.WriteAllBytes(filePath, Encryption.Encrypt(content)); }, 10);
         }
 
 
