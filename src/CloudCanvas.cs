@@ -49,8 +49,8 @@ namespace CloudCanvas
         {
             // Identity reset runs after mapping load regardless of its result, because it reads
             // the pool id and region from the mappings; the outer await yields the inner task.
-            var mappingsSucceed = await LoadMappings().ContinueWith(T => { return ResetIdentity(); });
-            bool identitySucceed = await mappingsSucceed;
+            var identityReset = await LoadMappings().ContinueWith(mappingsLoad => { return ResetIdentity(); });
+            bool identitySucceed = await identityReset;
             // Set to true even when identity failed; the event's context value (1 or 0) carries
             // the success.
             _initialized = true;

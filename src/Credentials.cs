@@ -107,10 +107,10 @@ namespace CloudCanvas
             try
             {
 
-                var wsRegion = RegionEndpoint.GetBySystemName(regionString);
+                var regionEndpoint = RegionEndpoint.GetBySystemName(regionString);
                 // Replaced before the fetch completes, so a failed fetch still leaves the new
                 // object in _credentials.
-                _credentials = new CognitoAWSCredentials(physicalId, wsRegion);
+                _credentials = new CognitoAWSCredentials(physicalId, regionEndpoint);
 
                 var creds = await _credentials.GetCredentialsAsync();
 

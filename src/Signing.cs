@@ -70,14 +70,14 @@ namespace CloudCanvas
         {
             // Lowercase hex SHA-256; "" hashes to the empty-payload digest used for bodiless
             // requests.
-            var bytesSent = _sha256.ComputeHash(Encoding.UTF8.GetBytes(inputString));
-            return AWSSDKUtils.ToHex(bytesSent, true);
+            var hashBytes = _sha256.ComputeHash(Encoding.UTF8.GetBytes(inputString));
+            return AWSSDKUtils.ToHex(hashBytes, true);
         }
 
         public String GetHash(byte[] input)
         {
-            var bytesSent = _sha256.ComputeHash(input);
-            return AWSSDKUtils.ToHex(bytesSent, true);
+            var hashBytes = _sha256.ComputeHash(input);
+            return AWSSDKUtils.ToHex(hashBytes, true);
         }
 
         static byte[] HmacSHA256(String data, byte[] key)
@@ -242,7 +242,7 @@ namespace CloudCanvas
         public String GetStringToSign(HttpRequestMessage httpRequest, String scopeString)
         {
             var signingTime = GetSigningTime(httpRequest);
-            var signedCanonicalRequest = GetCanonicalRequest(httpRequest);
+            var canonicalRequest = GetCanonicalRequest(httpRequest);
 
 
             StringBuilder sb = new StringBuilder();
@@ -252,7 +252,7 @@ namespace CloudCanvas
                    algorithmName,
                    signingTime.ToString("yyyyMMddTHHmmssZ", CultureInfo.InvariantCulture),
                    scopeString);
-            sb.Append(GetHash(signedCanonicalRequest));
+            sb.Append(GetHash(canonicalRequest));
             return sb.ToString();
         }
 
